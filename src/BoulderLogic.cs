@@ -232,4 +232,16 @@ public class BoulderLogic : MonoBehaviour
 	{
 		state = BoulderState.RollAway;
 	}
+
+	/// <summary>
+	/// The states of the boulder.
+	/// </summary>
+	private enum BoulderState
+	{
+		Wait,
+		RollIn,
+		Roll,
+		Rollout,
+		RollAway
+	}
 }

@@ -3,6 +3,11 @@ using System;
 using System.Collections;
 
 /// <summary>
+/// Handles the end of a level, won or lost.
+/// </summary>
+public delegate void LevelEndEventHandler(int levelId, bool goalReached, bool wasFinalLevel);
+
+/// <summary>
 /// The central game controller.
 /// </summary>
 public class GameController : MonoBehaviour 
