@@ -105,7 +105,7 @@ public static class Program
 		}
 		if (words[0] == "press")
 		{
-			Input.keysHeld.Clear();
+			Input.keysHeld.Remove(Enum.Parse<KeyCode>(argument));
 		}
 
 		PlayerLogic player = game.GetComponent<PlayerLogic>();
