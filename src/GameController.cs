@@ -172,7 +172,7 @@ public class GameController : MonoBehaviour
 
 		// Channel 0 (Music) reuses the GameObject's own AudioSource, which must already exist; the
 		// others are added here.
-		audioChannels[0] = gameObject.audio;
+		audioChannels[(int) AudioChannel.Music] = gameObject.audio;
 		for (int i = 1; i < (int) AudioChannel.Count; ++i)
 		{
 			audioChannels[i] = gameObject.AddComponent<AudioSource>();
@@ -410,7 +410,7 @@ public class GameController : MonoBehaviour
 		// Music
 		playOnChannel(AudioChannel.Music, levelSelectionMusic, true, AudioEffect.None);
 		// Music starts 3.7 seconds into the selection track, each time the selection screen opens.
-		audioChannels[0].time = 3.7f;
+		audioChannels[(int) AudioChannel.Music].time = 3.7f;
 
 		gui.ShowLevelSelectionGui();
 	}
