@@ -58,7 +58,7 @@ public class GameController : MonoBehaviour
 	public AudioClip collectItemSound;
 	
 	/// <summary>
-	/// The level selection GUI controller.
+	/// The level logic component.
 	/// </summary>
 	private LevelLogic levelLogic;
 
