@@ -181,8 +181,7 @@ public class GameController : MonoBehaviour
 		// Configure audio channels
 		for (int i = 0; i < (int) AudioChannel.Count; ++i)
 		{
-			AudioSource channel = audioChannels[i];
-			channel.playOnAwake = false;
+			audioChannels[i].playOnAwake = false;
 			audioEffects[i] = AudioEffect.None;
 		}
 		
@@ -209,7 +208,7 @@ public class GameController : MonoBehaviour
 		gui.OnRetryButtonClicked += new EventHandler(gui_OnRetryButtonClicked);
 		gui.OnMenuButtonClicked += new EventHandler(gui_OnMenuButtonClicked);
 		gui.OnOutroClicked += new EventHandler(gui_OnOutroClicked);
-		gui.OnWinButtonClicked += new System.EventHandler(gui_OnWinButtonClicked);
+		gui.OnWinButtonClicked += new EventHandler(gui_OnWinButtonClicked);
 
 		// Initialize frame rate counter
 		fpsSampleCount = 0;
