@@ -93,11 +93,11 @@ public class BoulderLogic : MonoBehaviour
 		// Boulder is rolling in slowly
 		case BoulderState.RollIn:
 			float dt = Time.time - startTime;
-			float invAverage = dt / rollinDuration;
+			float blend = dt / rollinDuration;
 			// Linear blend from 5 units behind the player to the player's x over rollinDuration;
 			// e.g. halfway in, with the player at 20, the boulder sits at 17.5. After the duration
 			// it overshoots unless the state changes.
-			levelRenderer.boulderPosition.x = invAverage * player.position.x + (1f - invAverage) * (player.position.x - 5f);
+			levelRenderer.boulderPosition.x = blend * player.position.x + (1f - blend) * (player.position.x - 5f);
 			break;
 		
 		// Boulder is rolling alongside the player
