@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test a job, each through the game as host/ builds and drives it, then the rules the jobs rest on. The tests
+/// Drives the game as host/ builds it, one test a feature, then tests the rules the features rest on. The tests
 /// share the engine's static state, so they stay in this one class, which xunit runs one test at a time.
 /// </summary>
 public class GameTests
@@ -19,7 +19,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 1: the start opens on level selection.
+	/// The start opens on level selection.
 	/// </summary>
 	[Fact]
 	public void StartShowsLevelSelectionWithMusic()
@@ -34,7 +34,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 2: a level counts down, then the player runs, jumps and crouches.
+	/// A level counts down, then the player runs, jumps and crouches.
 	/// </summary>
 	[Fact]
 	public void PlayingALevelRollsInTheBoulderThenRunsWithIt()
@@ -57,7 +57,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 3: the tutorial.
+	/// The tutorial.
 	/// </summary>
 	[Fact]
 	public void LevelOneShowsTheTutorialBeforeItsCountdown()
@@ -68,7 +68,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 4: collecting items.
+	/// Collecting items.
 	/// </summary>
 	[Fact]
 	public void RunningOverItemsCollectsThemAndCountsOnlyCrystals()
@@ -83,7 +83,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 5: reaching the goal.
+	/// Reaching the goal.
 	/// </summary>
 	[Fact]
 	public void ReachingTheGoalSavesTheBestAndUnlocksTheNextLevel()
@@ -99,7 +99,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 6: dying.
+	/// Dying.
 	/// </summary>
 	[Fact]
 	public void RunningIntoAGapMakesThePlayerFall()
@@ -115,7 +115,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 7: Retry and Menu.
+	/// Retry and Menu.
 	/// </summary>
 	[Fact]
 	public void RetryReloadsTheLevelAndMenuGoesBackToSelection()
@@ -130,7 +130,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 8: finishing the game.
+	/// Finishing the game.
 	/// </summary>
 	[Fact]
 	public void WinningTheFinalLevelLeadsThroughTheOutroBackToSelection()
@@ -147,7 +147,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 9: saved progress.
+	/// Saved progress.
 	/// </summary>
 	[Fact]
 	public void ProgressSurvivesARestart()
@@ -159,7 +159,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 10: ads are initialised and counted; a result message without "=" is ignored.
+	/// Ads are initialised and counted; a result message without "=" is ignored.
 	/// </summary>
 	[Fact]
 	public void AdFrameworksInitialiseOnceAndStartsAndLevelsAreCounted()
@@ -176,7 +176,7 @@ public class GameTests
 	}
 
 	/// <summary>
-	/// Job 11: texture font data.
+	/// Texture font data.
 	/// </summary>
 	[Fact]
 	public void FontDataMapsGlyphsAndTakesItsHeightFromTheTallest()
